@@ -1,0 +1,76 @@
+using System;
+using System.Collections;
+using Torrimex.Navsuite.Geo;
+using Torrimex.Navsuite.UI;
+using Torrimex.Navsuite.Common;
+using Torrimex.Navsuite.Common.Themes;
+using Torrimex.Navsuite.Common.UI;
+using Torrimex.Navsuite.SharedLocalModules;
+using Torrimex.Navsuite.Accelerators;
+using Torrimex.Navsuite.Applications.Common;
+using Torrimex.Navsuite.EventMediator;
+
+namespace Torrimex.Navsuite.Applications.Highway
+{
+	public sealed class HighwayController : ControllerBase
+	{
+		private HighwayPaneForm _pane;
+
+		public HighwayController(HighwayPaneForm pane, HighwayApplication app)
+		{
+			_pane = pane;
+
+			Torrimex.Navsuite.EventMediator.EventMediatorFacade.Subscribe(this, true);
+		}
+
+		public void DisableMenu(bool disable)
+		{
+			Torrimex.Navsuite.Common.UI.SoftKeyMenu menu = _pane.ApplicationMenu;
+			if (menu != null)
+			{
+				Torrimex.Navsuite.Common.UI.MultiButton menubar = menu.GetButton("MainPanel", "btnResetXTE");
+				if (menubar != null)
+				{
+					menubar.State = disable? Torrimex.Navsuite.Common.UI.ButtonState.Disabled : Torrimex.Navsuite.Common.UI.ButtonState.Enabled;					
+				}
+			}
+		}
+
+		public override void SetUpApplicationMenu(Torrimex.Navsuite.UI.MenuController menuController)
+		{
+			_pane.ApplicationMenu = menuController.GetMenu(Torrimex.Navsuite.UI.ApplicationMenu.HighwayMenu, GetApplicationMenuDelegates());
+			_pane.ApplicationMenu.SetCurrentPanel("MainPanel");
+			VoyageHandler vh = SharedModuleManager.VoyageHandler;
+			bool isEnabled = vh.HasActiveRoute;
+			DisableMenu(!isEnabled);
+			_pane.ApplicationMenu.Available = _pane.Available;
+		}
+
+		public override void SetUpDialogs(Torrimex.Navsuite.UI.MenuController menuController)
+		{
+			
+		}
+
+		private ArrayList GetApplicationMenuDelegates()
+		{
+			ArrayList list = new ArrayList();
+			list.Add(new MultiChangedEventHandler(DoResetXTE));
+			return list;
+		}
+
+
+		private void DoResetXTE(object sender, MultiChangedEventArgs e)
+		{
+            VoyageHandler vh = SharedModuleManager.VoyageHandler;
+			if (vh.HasActiveRoute)
+			{
+                vh.ResetXTE();
+			}
+		}
+
+		public void OnDisposed()
+		{
+			Torrimex.Navsuite.EventMediator.EventMediatorFacade.Unsubscribe(this);
+		}
+	}
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Drawing; // Point, Size, 2D
+using System.Drawing.Drawing2D; // Matrix
+
+using Torrimex.Navsuite.UI;
+using Torrimex.Navsuite.Applications.Common;
+using Torrimex.Navsuite.Common.Themes;
+using Torrimex.Navsuite.Localisation;
+using Torrimex.Navsuite.Config;
+using Torrimex.Navsuite.Toolkit.Configuration;
+
+using Torrimex.Navsuite.SharedLocalModules;
+using Torrimex.Navsuite.UICanvas;
+using Torrimex.Navsuite.Geo;
+using Torrimex.Toolkit.Patterns;
+
+namespace Torrimex.Navsuite.Applications.Highway
+{
+	public partial class HighwayGlobeContext : GdiSmallAreaContext
+	{
+		public HighwayGlobeContext(Graphics graphics, HighwayCanvas canvas) : base(graphics) 
+		{
+			_Canvas = canvas;
+			this.Font = new Font("Courier New", 10);
+		}
+		
+		public override Point ToDev(GlobePoint pos)
+		{
+			if(_Canvas == null || _Canvas.Height == 0) 
+				return base.ToDev(pos);
+
+			int width = _Canvas.Size.Width;
+			int height = _Canvas.Size.Height;
+			int cx = width >> 1;
+			int cy = height >> 1; // aka horizon
+			
+			Point pt = base.ToDev(pos);
+
+			double x = (pt.X >= cx) ? (height*(pt.X-cx))/(2*height-pt.Y) : (height*(cx-pt.X))/(2*height-pt.Y);
+			double y = (height*(height-pt.Y))/(2*height-pt.Y);
+
+			int X = (pt.X >= cx) ? Convert.ToInt32(cx+x) : Convert.ToInt32(cx-x);
+			int Y = Convert.ToInt32(height-y);
+
+			if(Y < cy) 
+			{
+				X *= Convert.ToInt32(cy/y);
+				Y = cy;
+			}
+
+			return new Point(X, Y);
+		}
+
+		public override GlobePoint ToGlobe(Point Px)
+		{
+			return base.ToGlobe(Px);
+		}
+
+		
+	}
+}
