@@ -6,7 +6,6 @@ using Torrimex.Navsuite.Common;
 using Torrimex.Navsuite.Common.Themes;
 using Torrimex.Navsuite.Common.UI;
 using Torrimex.Navsuite.SharedLocalModules;
-using Torrimex.Navsuite.Accelerators;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.EventMediator;
 

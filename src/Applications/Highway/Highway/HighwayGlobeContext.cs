@@ -5,19 +5,17 @@ using System.Drawing.Drawing2D; // Matrix
 using Torrimex.Navsuite.UI;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.Common.Themes;
-using Torrimex.Navsuite.Localisation;
-using Torrimex.Navsuite.Config;
-using Torrimex.Navsuite.Toolkit.Configuration;
 
 using Torrimex.Navsuite.SharedLocalModules;
 using Torrimex.Navsuite.UICanvas;
 using Torrimex.Navsuite.Geo;
-using Torrimex.Toolkit.Patterns;
 
 namespace Torrimex.Navsuite.Applications.Highway
 {
 	public partial class HighwayGlobeContext : GdiSmallAreaContext
 	{
+		private HighwayCanvas _Canvas;
+
 		public HighwayGlobeContext(Graphics graphics, HighwayCanvas canvas) : base(graphics) 
 		{
 			_Canvas = canvas;

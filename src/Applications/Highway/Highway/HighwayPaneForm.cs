@@ -3,14 +3,11 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Torrimex.Navsuite.Common;
-using Torrimex.Navsuite.Config;
-using Torrimex.Navsuite.Common.Controls;
 using Torrimex.Navsuite.Common.Themes;
 using Torrimex.Navsuite.Common.UI;
 using Torrimex.Navsuite.Geo;
 using Torrimex.Navsuite.Applications.Common;
 using Torrimex.Navsuite.SharedLocalModules;
-using Torrimex.Navsuite.Logging;
 using Torrimex.Navsuite.UICanvas;
 
 namespace Torrimex.Navsuite.Applications.Highway
@@ -35,7 +32,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
 			_Canvas = new HighwayCanvas();
 			this.pnlPane.Controls.Add(_Canvas);
-			_Canvas.UpdateViewEvent += new Torrimex.Navsuite.Applications.Common.HighwayUpdateViewDelegate(_Canvas_UpdateViewEvent);
+			_Canvas.UpdateViewEvent += new HighwayUpdateViewDelegate(_Canvas_UpdateViewEvent);
 			// 
 			// _Canvas
 			// 
@@ -197,7 +194,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 					((HighwayController)this.Controller).OnDisposed();
 				if(_Canvas != null) 
 				{
-					_Canvas.UpdateViewEvent -= new Torrimex.Navsuite.Applications.Common.HighwayUpdateViewDelegate(_Canvas_UpdateViewEvent);
+					_Canvas.UpdateViewEvent -= new HighwayUpdateViewDelegate(_Canvas_UpdateViewEvent);
 					_Canvas.Dispose();
 					_Canvas = null;
 				}
