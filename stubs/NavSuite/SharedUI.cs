@@ -74,9 +74,18 @@ namespace Torrimex.Navsuite.SharedUI
 			g.Restore(state);
 		}
 
-		public bool Contains(IGlobeContext g, GlobePoint p) { return false; }
-		public void Move(GlobePoint pos) { }
-		public void OnRemove() { }
+		public bool Contains(IGlobeContext g, GlobePoint p)
+		{
+			return false;
+		}
+
+		public void Move(GlobePoint pos)
+		{
+		}
+
+		public void OnRemove()
+		{
+		}
 	}
 
 	public class SearchByRouteID : ISearchCriterion
@@ -126,9 +135,18 @@ namespace Torrimex.Navsuite.SharedUI
 		public string Label { get; set; }
 
 		public abstract void Draw(IGlobeContext g);
-		public bool Contains(IGlobeContext g, GlobePoint p) { return false; }
-		public void Move(GlobePoint pos) { }
-		public void OnRemove() { }
+		public bool Contains(IGlobeContext g, GlobePoint p)
+		{
+			return false;
+		}
+
+		public void Move(GlobePoint pos)
+		{
+		}
+
+		public void OnRemove()
+		{
+		}
 	}
 
 	// The vessel's track over the predictor time along its ground course and speed, with a dot each minute.
@@ -163,8 +181,17 @@ namespace Torrimex.Navsuite.SharedUI
 			g.Restore(state);
 		}
 
-		public bool Contains(IGlobeContext g, GlobePoint p) { return false; }
-		public void Move(GlobePoint pos) { }
-		public void OnRemove() { }
+		public bool Contains(IGlobeContext g, GlobePoint p)
+		{
+			return false;
+		}
+
+		public void Move(GlobePoint pos)
+		{
+		}
+
+		public void OnRemove()
+		{
+		}
 	}
 }
