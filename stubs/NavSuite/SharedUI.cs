@@ -20,7 +20,7 @@ namespace Torrimex.Navsuite.SharedUI
 			_ColourIndex = colourIndex;
 		}
 
-		// The leg into the current waypoint starts at the leg's origin when shown, else at the vessel.
+		// Marks the active leg's origin.
 		public bool ShowOrigin { get; set; }
 		public bool ShowCurrentWaypointOnly { get; set; }
 		public string Label { get; set; }
@@ -60,9 +60,14 @@ namespace Torrimex.Navsuite.SharedUI
 			}
 			IGraphicsSettings state = g.Save();
 			g.Pen = g.GetSharedPen(_ColourIndex);
+			if (ShowOrigin && voyage.CurrentRouteID == _RouteID)
+			{
+				Point origin = g.ToDev(voyage.Origin);
+				g.Graphics.DrawEllipse(g.Pen, origin.X - 4, origin.Y - 4, 8, 8);
+			}
 			if (ShowCurrentWaypointOnly)
 			{
-				g.DrawLine(ShowOrigin ? voyage.Origin : voyage.Position, voyage.Destination, (int)Curve.Geodesic);
+				g.DrawLine(voyage.Origin, voyage.Destination, (int)Curve.Geodesic);
 			}
 			else
 			{

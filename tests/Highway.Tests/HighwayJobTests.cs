@@ -138,7 +138,7 @@ namespace Highway.Tests
 			Assert.Equal(new[] { 3, 2, 1 }, layer.Shapes.OfType<HighwayRoutePointShape>().Select(shape => shape.NumberInTheRoute));
 
 			Voyage.Activate(route.ID);
-			Assert.Single(layer.Shapes.OfType<RouteShape>().Where(shape => shape == Canvas.FindFirst(new SearchByRouteID(route.ID), out found)));
+			Assert.Single(layer.Shapes, shape => new SearchByRouteID(route.ID).Matches(shape));
 			Assert.Equal(3, layer.Shapes.OfType<HighwayRoutePointShape>().Count());
 
 			SharedModuleManager.RouteHandler.Delete(route.ID);
