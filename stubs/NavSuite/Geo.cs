@@ -193,19 +193,25 @@ namespace Torrimex.Navsuite.Geo
 
 		public Distance AlongTrackDistance(GlobePoint start, GlobePoint end, GlobePoint position)
 		{
-			double crossTrack = CrossTrackDistance(start, end, position).InMeters / EarthRadius;
-			double toPosition = Length(start, position).InMeters / EarthRadius;
+			double toPosition, angle;
+			double crossTrack = CrossTrackArc(start, end, position, out toPosition, out angle);
 			double along = Math.Acos(Math.Min(1, Math.Cos(toPosition) / Math.Cos(crossTrack)));
-			double side = Math.Cos(Course(start, position).InRad - Course(start, end).InRad);
-			return Distance.Meters(Math.Sign(side) * along * EarthRadius);
+			return Distance.Meters(Math.Sign(Math.Cos(angle)) * along * EarthRadius);
 		}
 
 		// Off the line start→end, positive to its right.
 		internal Distance CrossTrackDistance(GlobePoint start, GlobePoint end, GlobePoint position)
 		{
-			double toPosition = Length(start, position).InMeters / EarthRadius;
-			double angle = Course(start, position).InRad - Course(start, end).InRad;
-			return Distance.Meters(Math.Asin(Math.Sin(toPosition) * Math.Sin(angle)) * EarthRadius);
+			double toPosition, angle;
+			return Distance.Meters(CrossTrackArc(start, end, position, out toPosition, out angle) * EarthRadius);
+		}
+
+		// Also gives the arc from start to position and the angle between the line and the way to position.
+		private double CrossTrackArc(GlobePoint start, GlobePoint end, GlobePoint position, out double toPosition, out double angle)
+		{
+			toPosition = Length(start, position).InMeters / EarthRadius;
+			angle = Course(start, position).InRad - Course(start, end).InRad;
+			return Math.Asin(Math.Sin(toPosition) * Math.Sin(angle));
 		}
 	}
 }

@@ -151,7 +151,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
 		public Guid CurrentRoutePointID
 		{
-			get { return _Route == null ? Guid.Empty : _Route.Point(_Leg).ID; }
+			get { return _Route == null ? Guid.Empty : CurrentRoutePoint.ID; }
 		}
 
 		internal RoutePoint CurrentRoutePoint

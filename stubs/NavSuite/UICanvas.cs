@@ -105,11 +105,10 @@ namespace Torrimex.Navsuite.UICanvas
 
 		public virtual Point ToDev(GlobePoint pos)
 		{
-			double north = (pos.Lat.InDeg - Center.Lat.InDeg) * Math.PI / 180 * GlobeCalc.EarthRadius;
-			double east = Math.IEEERemainder(pos.Lon.InDeg - Center.Lon.InDeg, 360) * Math.PI / 180 * GlobeCalc.EarthRadius * Math.Cos(Center.Lat.InDeg * Math.PI / 180);
-			double azimuth = Azimuth.InDeg * Math.PI / 180;
-			double up = north * Math.Cos(azimuth) + east * Math.Sin(azimuth);
-			double right = east * Math.Cos(azimuth) - north * Math.Sin(azimuth);
+			double north = (pos.Lat.InRad - Center.Lat.InRad) * GlobeCalc.EarthRadius;
+			double east = Math.IEEERemainder(pos.Lon.InRad - Center.Lon.InRad, 2 * Math.PI) * GlobeCalc.EarthRadius * Math.Cos(Center.Lat.InRad);
+			double up = north * Math.Cos(Azimuth.InRad) + east * Math.Sin(Azimuth.InRad);
+			double right = east * Math.Cos(Azimuth.InRad) - north * Math.Sin(Azimuth.InRad);
 			return new Point(Convert.ToInt32(Size.Width / 2 + right / MetersPerPixel), Convert.ToInt32(Size.Height / 2 - up / MetersPerPixel));
 		}
 
@@ -117,12 +116,11 @@ namespace Torrimex.Navsuite.UICanvas
 		{
 			double right = (px.X - Size.Width / 2) * MetersPerPixel;
 			double up = (Size.Height / 2 - px.Y) * MetersPerPixel;
-			double azimuth = Azimuth.InDeg * Math.PI / 180;
-			double north = up * Math.Cos(azimuth) - right * Math.Sin(azimuth);
-			double east = up * Math.Sin(azimuth) + right * Math.Cos(azimuth);
-			double lat = Center.Lat.InDeg + north / GlobeCalc.EarthRadius * 180 / Math.PI;
-			double lon = Center.Lon.InDeg + east / (GlobeCalc.EarthRadius * Math.Cos(Center.Lat.InDeg * Math.PI / 180)) * 180 / Math.PI;
-			return new GlobePoint(new Angle(0, lat * 60, true), new Angle(0, lon * 60, true));
+			double north = up * Math.Cos(Azimuth.InRad) - right * Math.Sin(Azimuth.InRad);
+			double east = up * Math.Sin(Azimuth.InRad) + right * Math.Cos(Azimuth.InRad);
+			double lat = Center.Lat.InRad + north / GlobeCalc.EarthRadius;
+			double lon = Center.Lon.InRad + east / (GlobeCalc.EarthRadius * Math.Cos(Center.Lat.InRad));
+			return new GlobePoint(Angle.FromRadians(lat), Angle.FromRadians(lon));
 		}
 	}
 
