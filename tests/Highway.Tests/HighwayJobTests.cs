@@ -199,6 +199,7 @@ namespace Highway.Tests
 			Pane.Dispose();
 			Assert.Empty(canvas.GetLayers());
 			Assert.Equal(0, canvas.UpdateInterval);
+			Assert.True(canvas.IsDisposed);
 			List<object> subscribers = (List<object>)Field(null, typeof(EventMediatorFacade), "_Subscribers");
 			Assert.DoesNotContain(canvas, subscribers);
 			Assert.DoesNotContain(controller, subscribers);

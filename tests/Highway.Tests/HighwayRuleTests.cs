@@ -25,6 +25,8 @@ namespace Highway.Tests
 			Assert.Equal(new Point(w / 2 + h * 100 / (h * 3 / 2), h - h / 3), context.ToDev(globeCalc.Travel(Start, new Angle(90, 0, true), Distance.Meters(1000))));
 			Assert.Equal(new Point(w / 2 - h * 100 / (h * 3 / 2), h - h / 3), context.ToDev(globeCalc.Travel(Start, new Angle(270, 0, true), Distance.Meters(1000))));
 			Assert.Equal(new Point(w / 2, h / 2), context.ToDev(globeCalc.Travel(Start, Angle.Zero, Distance.Meters(100000))));
+			Assert.Equal(new Point(w / 2 + 50, h / 2), context.ToDev(globeCalc.Travel(globeCalc.Travel(Start, Angle.Zero, Distance.Meters(h * 10)), new Angle(90, 0, true), Distance.Meters(1500))));
+			Assert.True(context.ToDev(globeCalc.Travel(Start, new Angle(180, 0, true), Distance.Meters(h * 15))).Y > h);
 		}
 
 		[Theory]

@@ -271,6 +271,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 					_GdiContext = null;
 				}
 			}
+			base.Dispose(disposing);
 		}
 		#endregion
 

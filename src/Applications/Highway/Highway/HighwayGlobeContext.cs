@@ -33,6 +33,8 @@ namespace Torrimex.Navsuite.Applications.Highway
 			int cy = height >> 1; // aka horizon
 			
 			Point pt = base.ToDev(pos);
+			if(pt.Y == 2*height) // a point level with the eye has no projection: take it a pixel nearer
+				pt.Y--;
 
 			double x = (pt.X >= cx) ? (height*(pt.X-cx))/(2*height-pt.Y) : (height*(cx-pt.X))/(2*height-pt.Y);
 			double y = (height*(height-pt.Y))/(2*height-pt.Y);
@@ -42,7 +44,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
 			if(Y < cy) 
 			{
-				X *= Convert.ToInt32(cy/y);
+				X = cx + Convert.ToInt32((X-cx)*(cy/y));
 				Y = cy;
 			}
 
