@@ -196,15 +196,15 @@ namespace Torrimex.Navsuite.Applications.Highway
             
             int halfWidth  = width >> 1;
             int halfHeigth = heigth >> 1;
-            g.Brush = g.GetSharedBrush(9);
-            g.Pen = g.GetSharedPen(10);
+            g.Brush = g.GetSharedBrush((int)HighwayColorEnum.InfoBg);
+            g.Pen = g.GetSharedPen((int)HighwayColorEnum.InfoFrame);
             RectangleF rect = new RectangleF(0.0f, 0.0f, width, halfHeigth);
            
             if (_NoRoute)
             {
                 rect.Height = 24;
                 rect.Y = halfHeigth - rect.Height;
-                g.Brush = g.GetSharedBrush(25);
+                g.Brush = g.GetSharedBrush((int)HighwayColorEnum.NoActiveRouteText);
 
                 RecalculateFontSize(_NoActiveRoute, g.Graphics, rect);
 
@@ -217,7 +217,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 return;
             }
 
-            g.Brush = g.GetSharedBrush(23);
+            g.Brush = g.GetSharedBrush((int)HighwayColorEnum.TransparentWhite);
 
             bool condition = heigth > width;
             rect.Height = (halfHeigth) - 24 - deltaY;
@@ -228,7 +228,7 @@ namespace Torrimex.Navsuite.Applications.Highway
             g.Graphics.FillRectangle(g.Brush, 0, 0, width, halfHeigth );
 
             g.Graphics.SetClip(rect);
-            g.Brush = g.GetSharedBrush(6);
+            g.Brush = g.GetSharedBrush((int)HighwayColorEnum.Text);
             if (condition)
             {
                 

@@ -54,7 +54,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
             ColorPen = (int)_colorPen;
             ColorBrush = (int)_colorPen;
-            ColorText = 22;
+            ColorText = (int)HighwayColorEnum.TextWpt;
         }
 
         public int NumberInTheRoute
@@ -193,7 +193,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 path.CloseFigure();
                 path.Transform(matrix);
 
-                g.Pen = g.GetSharedPen(24);
+                g.Pen = g.GetSharedPen((int)HighwayColorEnum.DrawFrame);
                 g.Graphics.DrawPath(g.Pen, path);
 
                 g.Pen = g.GetSharedPen(pen);
@@ -216,7 +216,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                     g.Graphics.DrawLine(g.Pen, new Point(0, DorP.Y), new Point(Convert.ToInt32(_clipBounds.Width), Convert.ToInt32(DorP.Y)));
                     int xr = (rank == RoutePointRank.CurrentWpt) ? 0 : Convert.ToInt32(_clipBounds.Width - rangeStringSize.Width - 1);
 
-                    g.Brush = g.GetSharedBrush(23);
+                    g.Brush = g.GetSharedBrush((int)HighwayColorEnum.TransparentWhite);
 
                     if (vertical)
                     {
@@ -241,8 +241,8 @@ namespace Torrimex.Navsuite.Applications.Highway
 
                 if (rank == RoutePointRank.CurrentWpt)
                 {
-                    g.Pen = g.GetSharedPen(16);
-                    g.Brush = g.GetSharedBrush(16);
+                    g.Pen = g.GetSharedPen((int)HighwayColorEnum.Track2Vessel);
+                    g.Brush = g.GetSharedBrush((int)HighwayColorEnum.Track2Vessel);
                     g.Graphics.DrawLine(g.Pen, DorP, vesselpos);
                 }
             }

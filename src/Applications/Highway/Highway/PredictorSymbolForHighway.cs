@@ -10,7 +10,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 		private HighwayCanvas _Canvas;
 
 		public PredictorSymbolForHighway(Canvas canvas) : 
-			base(canvas, 12, 13)
+			base(canvas, (int)HighwayColorEnum.PredictorLine, (int)HighwayColorEnum.Predictor5MinMark)
 		{
 			_Canvas = canvas as HighwayCanvas;
 			MinuteMarks = true;
