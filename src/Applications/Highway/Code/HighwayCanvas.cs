@@ -495,13 +495,13 @@ namespace Torrimex.Navsuite.Applications.Highway
                 if(voyageHandler.HasActiveRoute)
                 {
                     _GdiContext.Center = voyageHandler.Destination;
-                    Distance ctd = globeCalc.AlongTrackDistance(voyageHandler.Destination, voyageHandler.Origin, voyageHandler.Position);
+                    Distance atd = globeCalc.AlongTrackDistance(voyageHandler.Destination, voyageHandler.Origin, voyageHandler.Position);
                     Angle courseToOrigin = globeCalc.Course(voyageHandler.Destination, voyageHandler.Origin);
-                    GlobePoint atdPoint = globeCalc.Travel(voyageHandler.Destination, courseToOrigin, ctd);
+                    GlobePoint atdPoint = globeCalc.Travel(voyageHandler.Destination, courseToOrigin, atd);
                     Angle courseToDestinationFromATDPoint = globeCalc.Course(atdPoint, voyageHandler.Destination);
                     GlobePoint newCenter = globeCalc.Travel(atdPoint, courseToDestinationFromATDPoint, Distance.Meters(heightInMeters));
                     Angle courseToDestinationFromNewCenter = globeCalc.Course(newCenter, voyageHandler.Destination);
-                    Azimuth =  ctd.InMeters > heightInMeters ? courseToDestinationFromNewCenter : courseToDestinationFromATDPoint;
+                    Azimuth =  atd.InMeters > heightInMeters ? courseToDestinationFromNewCenter : courseToDestinationFromATDPoint;
                     _GdiContext.Center = newCenter;
                 }else
                 {

@@ -71,8 +71,8 @@ namespace Torrimex.Navsuite.Applications.Highway
 			int cy = height >> 1; // aka horizon
 			int Y = height - _DeltaY;
 
-			int _dx = 2 * (_NumberOfYLines-1);
-			int deltaX = Convert.ToInt32(2 * width / _dx);
+			int lineCount = 2 * (_NumberOfYLines-1);
+			int deltaX = Convert.ToInt32(2 * width / lineCount);
 			
 			double y = height * (1 - _PerspectiveFactor);
 			
@@ -83,7 +83,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 			g.Brush = g.GetSharedBrush((int) BrushList.WhiteSolidBrush);
 
 			g.Graphics.SetClip(new Rectangle(new Point(0, cy), new Size(width, cy)));
-			for (int j = 0; j < _dx; j++)
+			for (int j = 0; j < lineCount; j++)
 			{
 				Point p2 = new Point(Convert.ToInt32(X+j*deltaX), Y);
 				g.Graphics.DrawLine(g.Pen, p2, p1);

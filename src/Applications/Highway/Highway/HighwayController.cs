@@ -27,10 +27,10 @@ namespace Torrimex.Navsuite.Applications.Highway
 			Torrimex.Navsuite.Common.UI.SoftKeyMenu menu = _pane.ApplicationMenu;
 			if (menu != null)
 			{
-				Torrimex.Navsuite.Common.UI.MultiButton menubar = menu.GetButton("MainPanel", "btnResetXTE");
-				if (menubar != null)
+				Torrimex.Navsuite.Common.UI.MultiButton resetXTEButton = menu.GetButton("MainPanel", "btnResetXTE");
+				if (resetXTEButton != null)
 				{
-					menubar.State = disable? Torrimex.Navsuite.Common.UI.ButtonState.Disabled : Torrimex.Navsuite.Common.UI.ButtonState.Enabled;					
+					resetXTEButton.State = disable? Torrimex.Navsuite.Common.UI.ButtonState.Disabled : Torrimex.Navsuite.Common.UI.ButtonState.Enabled;					
 				}
 			}
 		}

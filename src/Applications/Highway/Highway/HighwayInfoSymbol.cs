@@ -192,18 +192,18 @@ namespace Torrimex.Navsuite.Applications.Highway
             IGraphicsSettings save = g.Save();
 
             int width = _Canvas.Width;
-            int heigth = _Canvas.Height;
+            int height = _Canvas.Height;
             
             int halfWidth  = width >> 1;
-            int halfHeigth = heigth >> 1;
+            int halfHeight = height >> 1;
             g.Brush = g.GetSharedBrush((int)HighwayColorEnum.InfoBg);
             g.Pen = g.GetSharedPen((int)HighwayColorEnum.InfoFrame);
-            RectangleF rect = new RectangleF(0.0f, 0.0f, width, halfHeigth);
+            RectangleF rect = new RectangleF(0.0f, 0.0f, width, halfHeight);
            
             if (_NoRoute)
             {
                 rect.Height = 24;
-                rect.Y = halfHeigth - rect.Height;
+                rect.Y = halfHeight - rect.Height;
                 g.Brush = g.GetSharedBrush((int)HighwayColorEnum.NoActiveRouteText);
 
                 RecalculateFontSize(_NoActiveRoute, g.Graphics, rect);
@@ -219,17 +219,17 @@ namespace Torrimex.Navsuite.Applications.Highway
 
             g.Brush = g.GetSharedBrush((int)HighwayColorEnum.TransparentWhite);
 
-            bool condition = heigth > width;
-            rect.Height = (halfHeigth) - 24 - deltaY;
+            bool portrait = height > width;
+            rect.Height = (halfHeight) - 24 - deltaY;
             rect.Width = width - (2 * deltaX);
             rect.X = deltaX;
             rect.Y = deltaY;
 
-            g.Graphics.FillRectangle(g.Brush, 0, 0, width, halfHeigth );
+            g.Graphics.FillRectangle(g.Brush, 0, 0, width, halfHeight );
 
             g.Graphics.SetClip(rect);
             g.Brush = g.GetSharedBrush((int)HighwayColorEnum.Text);
-            if (condition)
+            if (portrait)
             {
                 
                 int pixDelta = Convert.ToInt32((rect.Height / 6.0f));

@@ -32,28 +32,28 @@ namespace Torrimex.Navsuite.Applications.Highway
         {
             SelectionEvalElement selElem;
             selElem = SharedModuleManager.SelectionHandler;
-            HighwayColorEnum _colorPen = HighwayColorEnum.CurrentWpt;
+            HighwayColorEnum colorPen = HighwayColorEnum.CurrentWpt;
             switch (rank)
             {
                 case RoutePointRank.FutureWpt:
-                    _colorPen = HighwayColorEnum.FutureWpt;
+                    colorPen = HighwayColorEnum.FutureWpt;
                     break;
                 case RoutePointRank.NextWpt:
-                    _colorPen = HighwayColorEnum.NextWpt;
+                    colorPen = HighwayColorEnum.NextWpt;
                     break;
                 case RoutePointRank.CurrentWpt:
-                    _colorPen = HighwayColorEnum.CurrentWpt;
+                    colorPen = HighwayColorEnum.CurrentWpt;
                     break;
                 case RoutePointRank.PreviousWpt:
-                    _colorPen = HighwayColorEnum.PreviousWpt;
+                    colorPen = HighwayColorEnum.PreviousWpt;
                     break;
                 case RoutePointRank.PastWpt:
-                    _colorPen = HighwayColorEnum.PastWpt;
+                    colorPen = HighwayColorEnum.PastWpt;
                     break;
             }
 
-            ColorPen = (int)_colorPen;
-            ColorBrush = (int)_colorPen;
+            ColorPen = (int)colorPen;
+            ColorBrush = (int)colorPen;
             ColorText = (int)HighwayColorEnum.TextWpt;
         }
 
@@ -122,7 +122,7 @@ namespace Torrimex.Navsuite.Applications.Highway
             }
             RoutePoint rp = route.Point(base._RoutePointID);
 
-            GlobePoint dvrp = rp.Position;
+            GlobePoint wptPosition = rp.Position;
 
             IGraphicsSettings save = g.Save();
             
@@ -140,50 +140,50 @@ namespace Torrimex.Navsuite.Applications.Highway
 
                 GlobePoint vesselPos = SharedModuleManager.VoyageHandler.Position;
 
-                Point vesselpos = hgContext.ToDev(vesselPos);
+                Point vesselPoint = hgContext.ToDev(vesselPos);
 
-                Point DorP = hgContext.ToDev(dvrp);
-                RectangleF _clipBounds = g.Graphics.VisibleClipBounds;
-                int halfWidth  = Convert.ToInt32(_clipBounds.Width) >> 1;
-                int halfHeight = Convert.ToInt32(_clipBounds.Height) >> 1;
+                Point wptPoint = hgContext.ToDev(wptPosition);
+                RectangleF clipBounds = g.Graphics.VisibleClipBounds;
+                int halfWidth  = Convert.ToInt32(clipBounds.Width) >> 1;
+                int halfHeight = Convert.ToInt32(clipBounds.Height) >> 1;
 
                 // the current waypoint is locked to the center
                 if (rank == RoutePointRank.CurrentWpt)
                 {
-                   if (DorP.X != halfWidth)
+                   if (wptPoint.X != halfWidth)
                    {
-                       DorP.X = halfWidth;
+                       wptPoint.X = halfWidth;
                    }
                 }
                  
                 Matrix matrix = new Matrix();
                 GraphicsPath path = new GraphicsPath();
 
-                if ((DorP.X > 0) && (DorP.X < _clipBounds.Width) && (DorP.Y >= halfHeight) && (DorP.Y < _clipBounds.Height))
+                if ((wptPoint.X > 0) && (wptPoint.X < clipBounds.Width) && (wptPoint.Y >= halfHeight) && (wptPoint.Y < clipBounds.Height))
                 {
                     vertical = true;
-                    matrix.Translate(DorP.X, DorP.Y);
+                    matrix.Translate(wptPoint.X, wptPoint.Y);
                     path.AddPolygon(_Wpt);
                 }
                 // anywhere else except Point in the middle of the route track 
                 if (!vertical)
                 {
-                    matrix.Translate((float)_clipBounds.Width - 4, halfHeight + 18);
-                    if (DorP.X >= _clipBounds.Right)
+                    matrix.Translate((float)clipBounds.Width - 4, halfHeight + 18);
+                    if (wptPoint.X >= clipBounds.Right)
                     {
                         path.AddPolygon(_RDirection);
                     }
-                    else if (DorP.X <= _clipBounds.Left)
+                    else if (wptPoint.X <= clipBounds.Left)
                     {
                         path.AddPolygon(_LDirection);
                     }
                     else
                     {
-                        if (DorP.Y >= _clipBounds.Bottom)
+                        if (wptPoint.Y >= clipBounds.Bottom)
                         {
                             path.AddPolygon(_DDirection);
                         }
-                        if (DorP.Y <= halfHeight)
+                        if (wptPoint.Y <= halfHeight)
                         {
                             path.AddPolygon(_UpDirection);
                         }
@@ -205,7 +205,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 if (DrawLine)
                 {
                     IGlobeCalc haversine = GlobeCalc.Instance(Curve.Geodesic);
-                    Distance distance = haversine.Length(vesselPos, dvrp);
+                    Distance distance = haversine.Length(vesselPos, wptPosition);
                     string rangeString;
                     NauticalFormatProvider fmt = NauticalFormatProvider.Instance;
                     rangeString = String.Format(fmt, NauticalFormatProvider.DistFmt(distance.InMeters), distance.InMeters);
@@ -213,16 +213,16 @@ namespace Torrimex.Navsuite.Applications.Highway
 
                     g.Pen = g.GetSharedPen(pen);
 
-                    g.Graphics.DrawLine(g.Pen, new Point(0, DorP.Y), new Point(Convert.ToInt32(_clipBounds.Width), Convert.ToInt32(DorP.Y)));
-                    int xr = (rank == RoutePointRank.CurrentWpt) ? 0 : Convert.ToInt32(_clipBounds.Width - rangeStringSize.Width - 1);
+                    g.Graphics.DrawLine(g.Pen, new Point(0, wptPoint.Y), new Point(Convert.ToInt32(clipBounds.Width), Convert.ToInt32(wptPoint.Y)));
+                    int xr = (rank == RoutePointRank.CurrentWpt) ? 0 : Convert.ToInt32(clipBounds.Width - rangeStringSize.Width - 1);
 
                     g.Brush = g.GetSharedBrush((int)HighwayColorEnum.TransparentWhite);
 
                     if (vertical)
                     {
-                        g.Graphics.FillRectangle(g.Brush, xr, DorP.Y - rangeStringSize.Height - 1, rangeStringSize.Width, rangeStringSize.Height);
+                        g.Graphics.FillRectangle(g.Brush, xr, wptPoint.Y - rangeStringSize.Height - 1, rangeStringSize.Width, rangeStringSize.Height);
                         g.Brush = g.GetSharedBrush(brush);
-                        g.Graphics.DrawString(rangeString, _Font, g.Brush, new PointF(xr, DorP.Y - 1 - rangeStringSize.Height));
+                        g.Graphics.DrawString(rangeString, _Font, g.Brush, new PointF(xr, wptPoint.Y - 1 - rangeStringSize.Height));
                     }
                     else
                     {
@@ -234,8 +234,8 @@ namespace Torrimex.Navsuite.Applications.Highway
                 if (vertical && _RouteShape.Count > 1)
                 {
                     g.Brush = g.GetSharedBrush(text);
-                    int xPos = Convert.ToInt32(DorP.X);
-                    int yPos = Convert.ToInt32(DorP.Y);
+                    int xPos = Convert.ToInt32(wptPoint.X);
+                    int yPos = Convert.ToInt32(wptPoint.Y);
                     g.Graphics.DrawString(_NumberInTheRoute.ToString(), _Font, g.Brush, new PointF(xPos, yPos));
                 }
 
@@ -243,7 +243,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 {
                     g.Pen = g.GetSharedPen((int)HighwayColorEnum.Track2Vessel);
                     g.Brush = g.GetSharedBrush((int)HighwayColorEnum.Track2Vessel);
-                    g.Graphics.DrawLine(g.Pen, DorP, vesselpos);
+                    g.Graphics.DrawLine(g.Pen, wptPoint, vesselPoint);
                 }
             }
             finally

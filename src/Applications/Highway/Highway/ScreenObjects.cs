@@ -103,8 +103,8 @@ namespace Torrimex.Navsuite.Applications.Highway
 				float xs = (x1-x0)/t;
 				float ys = (y1-y0)/t;
 
-				int _t = (int) t;
-				for (int i = 1; i <= _t; i++) 
+				int wholeMinutes = (int) t;
+				for (int i = 1; i <= wholeMinutes; i++) 
 				{
 					float x = x0 + i*xs;
 					float y = y0 + i*ys;
