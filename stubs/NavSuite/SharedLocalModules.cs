@@ -11,11 +11,6 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		public static readonly VoyageHandler VoyageHandler = new VoyageHandler();
 		public static readonly RouteHandler RouteHandler = new RouteHandler();
 		public static readonly NavSettingsHandler NavSettingsHandler = new NavSettingsHandler();
-		public static readonly SelectionEvalElement SelectionHandler = new SelectionEvalElement();
-	}
-
-	public class SelectionEvalElement
-	{
 	}
 
 	public class NavSettingsHandler

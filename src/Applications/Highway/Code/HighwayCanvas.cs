@@ -129,22 +129,22 @@ namespace Torrimex.Navsuite.Applications.Highway
                 {
                     case "Miles":
                         {
-                            unitConversion = Torrimex.Navsuite.Common.UnitConversion.Constants.Conversion.StatuteMilePerMeters;
+                            unitConversion = Constants.Conversion.StatuteMilePerMeters;
                             break;
                         }
                     case "Kilometers":
                         {
-                            unitConversion = Torrimex.Navsuite.Common.UnitConversion.Constants.Conversion.KmPerMeter;
+                            unitConversion = Constants.Conversion.KmPerMeter;
                             break;
                         }
                     case "NauticalMiles":
                         {
-                            unitConversion = Torrimex.Navsuite.Common.UnitConversion.Constants.Conversion.NauticalMilesPerMeter;
+                            unitConversion = Constants.Conversion.NauticalMilesPerMeter;
                             break;
                         }
                     default:
                         {
-                            unitConversion = Torrimex.Navsuite.Common.UnitConversion.Constants.Conversion.KmPerMeter;
+                            unitConversion = Constants.Conversion.KmPerMeter;
                             break;
                         }
                 }
@@ -176,7 +176,7 @@ namespace Torrimex.Navsuite.Applications.Highway
             InitToolSets();
             InitGlobeContext();
             EventMediatorFacade.Subscribe(this);
-            UpdateInterval = Torrimex.Navsuite.Common.AppSettingsHelper.ChartRedrawParameter;
+            UpdateInterval = AppSettingsHelper.ChartRedrawParameter;
 
 			_CommonSymbolsController = new CommonSymbolsController(this);
             UpdateChannelDisplay();
@@ -296,8 +296,8 @@ namespace Torrimex.Navsuite.Applications.Highway
                 //Draw image behind shapes
                 int h = Height >> 1;
 
-                RectangleF trect = new RectangleF(0.0f, 0.0f, (float)Width, (float)(h));
-                RectangleF brect = new RectangleF(0.0f, (float)(h), (float)Width, (float)(h));
+                RectangleF trect = new RectangleF(0.0f, 0.0f, Width, h);
+                RectangleF brect = new RectangleF(0.0f, h, Width, h);
                 e.Graphics.DrawImage(_TopImage, trect);
                 e.Graphics.DrawImage(_BottomImage, brect);
             }

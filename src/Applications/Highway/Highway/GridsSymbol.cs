@@ -25,7 +25,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 		
 		private bool _On;
 
-        public GridsSymbol(Torrimex.Navsuite.UICanvas.Canvas canvas)
+        public GridsSymbol(Canvas canvas)
 		{
 			_Canvas = canvas as HighwayCanvas;
 			_On = true;
@@ -57,7 +57,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
 			IGraphicsSettings state = g.Save();
 
-            Torrimex.Navsuite.Common.UnitConversion.NauticalFormatProvider formatProvider = NauticalFormatProvider.Instance;
+            NauticalFormatProvider formatProvider = NauticalFormatProvider.Instance;
 
 			string format = NauticalFormatProvider.DistFmt(_Canvas.UnitInMeters);
 			string distance = string.Format(formatProvider, format, _Canvas.UnitInMeters);
@@ -72,7 +72,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 			int Y = height - _DeltaY;
 
 			int lineCount = 2 * (_NumberOfYLines-1);
-			int deltaX = Convert.ToInt32(2 * width / lineCount);
+			int deltaX = 2 * width / lineCount;
 			
 			double y = height * (1 - _PerspectiveFactor);
 			

@@ -19,33 +19,31 @@ namespace Torrimex.Navsuite.Applications.Highway
 		{
 			_pane = pane;
 
-			Torrimex.Navsuite.EventMediator.EventMediatorFacade.Subscribe(this, true);
+			EventMediatorFacade.Subscribe(this, true);
 		}
 
 		public void DisableMenu(bool disable)
 		{
-			Torrimex.Navsuite.Common.UI.SoftKeyMenu menu = _pane.ApplicationMenu;
+			SoftKeyMenu menu = _pane.ApplicationMenu;
 			if (menu != null)
 			{
-				Torrimex.Navsuite.Common.UI.MultiButton resetXTEButton = menu.GetButton("MainPanel", "btnResetXTE");
+				MultiButton resetXTEButton = menu.GetButton("MainPanel", "btnResetXTE");
 				if (resetXTEButton != null)
 				{
-					resetXTEButton.State = disable? Torrimex.Navsuite.Common.UI.ButtonState.Disabled : Torrimex.Navsuite.Common.UI.ButtonState.Enabled;					
+					resetXTEButton.State = disable? ButtonState.Disabled : ButtonState.Enabled;					
 				}
 			}
 		}
 
-		public override void SetUpApplicationMenu(Torrimex.Navsuite.UI.MenuController menuController)
+		public override void SetUpApplicationMenu(MenuController menuController)
 		{
-			_pane.ApplicationMenu = menuController.GetMenu(Torrimex.Navsuite.UI.ApplicationMenu.HighwayMenu, GetApplicationMenuDelegates());
+			_pane.ApplicationMenu = menuController.GetMenu(ApplicationMenu.HighwayMenu, GetApplicationMenuDelegates());
 			_pane.ApplicationMenu.SetCurrentPanel("MainPanel");
-			VoyageHandler vh = SharedModuleManager.VoyageHandler;
-			bool isEnabled = vh.HasActiveRoute;
-			DisableMenu(!isEnabled);
+			DisableMenu(!SharedModuleManager.VoyageHandler.HasActiveRoute);
 			_pane.ApplicationMenu.Available = _pane.Available;
 		}
 
-		public override void SetUpDialogs(Torrimex.Navsuite.UI.MenuController menuController)
+		public override void SetUpDialogs(MenuController menuController)
 		{
 			
 		}
@@ -69,7 +67,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
 		public void OnDisposed()
 		{
-			Torrimex.Navsuite.EventMediator.EventMediatorFacade.Unsubscribe(this);
+			EventMediatorFacade.Unsubscribe(this);
 		}
 	}
 }

@@ -59,9 +59,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 			HighwayController controller = this.Controller as HighwayController;
 			if (controller != null)
 			{
-                VoyageHandler voyageHandler = SharedModuleManager.VoyageHandler;
-				bool enabled = !voyageHandler.HasActiveRoute;
-				controller.DisableMenu(enabled);
+				controller.DisableMenu(!SharedModuleManager.VoyageHandler.HasActiveRoute);
 			}
 		}
 
@@ -210,7 +208,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 
 		#region ICanvasProvider Members
 
-		public override Navsuite.UICanvas.Canvas GetCanvas()
+		public override Canvas GetCanvas()
 		{
 			return _Canvas;
 		}

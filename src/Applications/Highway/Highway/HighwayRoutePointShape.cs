@@ -13,7 +13,7 @@ namespace Torrimex.Navsuite.Applications.Highway
     /// <summary>
     /// Renders a route point on the highway view.
     /// </summary>
-    public class HighwayRoutePointShape : Torrimex.Navsuite.SharedUI.RoutePointShape
+    public class HighwayRoutePointShape : RoutePointShape
     {
         bool _DrawLine;
         private int _NumberInTheRoute;
@@ -30,8 +30,6 @@ namespace Torrimex.Navsuite.Applications.Highway
 
         private void GetPenAndBrush(RoutePointRank rank, Route route, out int ColorPen, out int ColorBrush, out int ColorText)
         {
-            SelectionEvalElement selElem;
-            selElem = SharedModuleManager.SelectionHandler;
             HighwayColorEnum colorPen = HighwayColorEnum.CurrentWpt;
             switch (rank)
             {
@@ -168,7 +166,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 // anywhere else except Point in the middle of the route track 
                 if (!vertical)
                 {
-                    matrix.Translate((float)clipBounds.Width - 4, halfHeight + 18);
+                    matrix.Translate(clipBounds.Width - 4, halfHeight + 18);
                     if (wptPoint.X >= clipBounds.Right)
                     {
                         path.AddPolygon(_RDirection);
@@ -206,14 +204,12 @@ namespace Torrimex.Navsuite.Applications.Highway
                 {
                     IGlobeCalc haversine = GlobeCalc.Instance(Curve.Geodesic);
                     Distance distance = haversine.Length(vesselPos, wptPosition);
-                    string rangeString;
-                    NauticalFormatProvider fmt = NauticalFormatProvider.Instance;
-                    rangeString = String.Format(fmt, NauticalFormatProvider.DistFmt(distance.InMeters), distance.InMeters);
+                    string rangeString = String.Format(NauticalFormatProvider.Instance, NauticalFormatProvider.DistFmt(distance.InMeters), distance.InMeters);
                     SizeF rangeStringSize = g.Graphics.MeasureString(rangeString, _Font);
 
                     g.Pen = g.GetSharedPen(pen);
 
-                    g.Graphics.DrawLine(g.Pen, new Point(0, wptPoint.Y), new Point(Convert.ToInt32(clipBounds.Width), Convert.ToInt32(wptPoint.Y)));
+                    g.Graphics.DrawLine(g.Pen, new Point(0, wptPoint.Y), new Point(Convert.ToInt32(clipBounds.Width), wptPoint.Y));
                     int xr = (rank == RoutePointRank.CurrentWpt) ? 0 : Convert.ToInt32(clipBounds.Width - rangeStringSize.Width - 1);
 
                     g.Brush = g.GetSharedBrush((int)HighwayColorEnum.TransparentWhite);
@@ -234,9 +230,7 @@ namespace Torrimex.Navsuite.Applications.Highway
                 if (vertical && _RouteShape.Count > 1)
                 {
                     g.Brush = g.GetSharedBrush(text);
-                    int xPos = Convert.ToInt32(wptPoint.X);
-                    int yPos = Convert.ToInt32(wptPoint.Y);
-                    g.Graphics.DrawString(_NumberInTheRoute.ToString(), _Font, g.Brush, new PointF(xPos, yPos));
+                    g.Graphics.DrawString(_NumberInTheRoute.ToString(), _Font, g.Brush, new PointF(wptPoint.X, wptPoint.Y));
                 }
 
                 if (rank == RoutePointRank.CurrentWpt)

@@ -60,7 +60,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 			// Retrieving our voyage handler (and the current speed)
 
 			VoyageHandler voyageHandler = SharedModuleManager.VoyageHandler;
-			Torrimex.Navsuite.Geo.GlobePoint position = voyageHandler.Position;
+			GlobePoint position = voyageHandler.Position;
 			
 			// Draw the Boat Symbol
 			g.Pen = g.GetSharedPen((int) PenList.HighwayBoatPen);
@@ -84,7 +84,7 @@ namespace Torrimex.Navsuite.Applications.Highway
 			{
 				NavSettingsHandler navSettingsHandler = SharedModuleManager.NavSettingsHandler;
 
-				Torrimex.Navsuite.Geo.Duration d = navSettingsHandler.PredictorLineTime; 
+				Duration d = navSettingsHandler.PredictorLineTime; 
 
 				IGlobeCalc globeCalc = GlobeCalc.Instance(Curve.Rhumb);
 				GlobePoint p2 = globeCalc.Travel(position, voyageHandler.Ground, d);
@@ -92,10 +92,9 @@ namespace Torrimex.Navsuite.Applications.Highway
 				g.Pen = g.GetSharedPen((int) PenList.HighwayPredictorPen);
 				g.DrawLine(position, p2, 0);			
 				float x0, y0, x1, y1;
-				Point p0 = pt;
 				Point p1 = gdiContext.ToDev(p2);
-				x0 = p0.X;
-				y0 = p0.Y;
+				x0 = pt.X;
+				y0 = pt.Y;
 				x1 = p1.X;
 				y1 = p1.Y;
 
